@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Linq;
 using AntdUI;
+using Message = System.Windows.Forms.Message;
 
 namespace Controls
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using CyleRa.ControlLib;
+using Controls;
 using System.Diagnostics;
 
 namespace Language

@@ -1,5 +1,6 @@
 using AntdUI;
 using CyleRa.ControlLib;
+using Controls;
 using System;
 using System.Collections.Generic;
 using System.Reflection;

@@ -11,6 +11,7 @@ using System.Resources;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Message = AntdUI.Message;
 
 namespace CoreTool.LogHelper
 {
