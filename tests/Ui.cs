@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
+using Timer = System.Windows.Forms.Timer;
 
 // The parts keep process-wide state (language, log folders, the INI path): one test at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -57,6 +61,45 @@ namespace Tests
                 Thread.Sleep(10);
             }
             return true;
+        }
+
+        /// <summary>
+        /// Waits for the next modal dialog (message box, file dialog) and clicks its button with the
+        /// given text, as a user would; the list gets the dialog's caption and texts when it is shown.
+        /// </summary>
+        public static List<string> AnswerNextDialog(string button, Action<Form> fill = null)
+        {
+            var seen = new List<string>();
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                {
+                    Button target = All(form).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == button);
+                    if (target == null) continue;
+                    timer.Stop();
+                    timer.Dispose();
+                    seen.Add(form.Text);
+                    seen.AddRange(All(form).Select(c => c.Text));
+                    // A message box draws its text itself: take it from the form's own fields.
+                    seen.AddRange(form.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(form)));
+                    fill?.Invoke(form);
+                    target.PerformClick();
+                    return;
+                }
+            };
+            timer.Start();
+            return seen;
+        }
+
+        public static IEnumerable<Control> All(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control grandchild in All(child)) yield return grandchild;
+            }
         }
 
         /// <summary>A fresh empty folder made the current directory, where the parts write their relative paths.</summary>

@@ -118,6 +118,14 @@ namespace Language
             {
                 UpdateProperty(longTitleStyle2, "TitleName", currentFormName, controlName, "_TitleName");
             }
+            else if (control is SidebarNavigation sidebarNavigation)
+            {
+                UpdateSidebarNavigationItems(sidebarNavigation, currentFormName);
+            }
+            else if (control is CustomDataGridView dataGridView)
+            {
+                UpdateDataGridViewColumns(dataGridView, currentFormName, controlName);
+            }
             // 在切换语言时更新控件
             if (control is DataGridView dgv)
             {

@@ -38,7 +38,7 @@ namespace CoreTool.LogHelper
 
         static MessageHelper()
         {
-            resourceManager = new ResourceManager("Language.Languages", Assembly.GetExecutingAssembly());
+            resourceManager = new ResourceManager("Language.Languages", typeof(Language.LanguageManager).Assembly);
             logProcessorTask = Task.Run(ProcessLogQueue);
         }
 
@@ -162,6 +162,13 @@ namespace CoreTool.LogHelper
             try
             {
                 Directory.CreateDirectory(logDirectory);
+                using (var writer = new StreamWriter(logFilePath, true))
+                {
+                    foreach (string log in logs)
+                    {
+                        await writer.WriteLineAsync(log);
+                    }
+                }
             }
             catch (Exception ex)
             {
