@@ -374,12 +374,13 @@ namespace Controls
                 // 保存按钮顺序
                 var topItems = items.Where(i => i.Position == Position.Top &&
                     this.Controls.Cast<Control>().Any(c => (c as AntdUI.Button)?.Tag is ButtonInfo info && info.Item == i))
-                    .OrderBy(i => items.IndexOf(i));
+                    .OrderBy(i => items.IndexOf(i)).ToArray();
 
                 var bottomItems = items.Where(i => i.Position == Position.Bottom &&
                     this.Controls.Cast<Control>().Any(c => (c as AntdUI.Button)?.Tag is ButtonInfo info && info.Item == i))
-                    .OrderBy(i => items.IndexOf(i));
+                    .OrderBy(i => items.IndexOf(i)).ToArray();
 
+                // The lists above are taken before the controls are cleared, which they are read from.
                 // 清空控件
                 this.Controls.Clear();
 

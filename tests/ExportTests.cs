@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using CoreTool;
+using Example;
+using Language;
+using MiniExcelLibs;
+using Xunit;
+
+namespace Tests
+{
+    public class ExportTests
+    {
+        private static readonly List<DeviceRecord> Records = new List<DeviceRecord>
+        {
+            new DeviceRecord { Name = "Pump-1", Time = new DateTime(2024, 3, 5, 8, 30, 0), Value = 12.5, Enabled = true },
+            new DeviceRecord { Name = "Fan-2", Time = new DateTime(2024, 3, 5, 9, 15, 0), Value = 3.25, Enabled = false }
+        };
+
+        [Fact]
+        public void ExportToExcelAsync_writes_an_xlsx_that_MiniExcel_reads_back()
+        {
+            Ui.Run(() =>
+            {
+                string dir = Ui.TempCurrentDirectory();
+                LanguageManager.ChangeLanguage("en");
+                using (var form = new Form())
+                {
+                    form.Show();
+                    // The user types the full path into the file name box and saves.
+                    var saveDialog = Ui.AnswerNextDialog("Save", dialog =>
+                        Ui.All(dialog).OfType<ComboBox>().First(c => c.Text == "records").Text = Path.Combine(dir, "records"));
+                    Task<bool> export = form.ExportToExcelAsync(Records, "records");
+                    Assert.Contains("Export history data", saveDialog);
+                    var question = Ui.AnswerNextDialog("No");
+                    Assert.True(Ui.Pump(() => export.IsCompleted, 20000));
+                    Assert.True(export.Result);
+                    Assert.Contains("The report was exported. Open it now?", question);
+                }
+                LanguageManager.ChangeLanguage("zh");
+
+                var rows = MiniExcel.Query<DeviceRecord>(Path.Combine(dir, "records.xlsx")).ToList();
+                Assert.Equal(new[] { "Pump-1", "Fan-2" }, rows.Select(r => r.Name));
+                Assert.Equal(3.25, rows[1].Value);
+                Assert.True(rows[0].Enabled);
+            });
+        }
+
+        [Fact]
+        public void ExportToExcelAsync_reports_a_failed_export_with_its_error_and_stops_when_the_dialog_is_cancelled()
+        {
+            Ui.Run(() =>
+            {
+                Ui.TempCurrentDirectory();
+                using (var form = new Form())
+                {
+                    form.Show();
+                    Ui.AnswerNextDialog("Cancel");
+                    Task<bool> cancelled = form.ExportToExcelAsync(Records, "none");
+                    Assert.True(cancelled.IsCompleted);
+                    Assert.False(cancelled.Result);
+
+                    Ui.AnswerNextDialog("Save");
+                    Task<bool> failed = form.ExportToExcelAsync(42, "bad");
+                    var error = Ui.AnswerNextDialog("OK");
+                    Assert.True(Ui.Pump(() => failed.IsCompleted, 20000));
+                    Assert.False(failed.Result);
+                    Assert.Contains("导出错误", error);
+                    Assert.Contains(error, t => t != null && t.StartsWith("导出失败：") && t.Length > "导出失败：".Length);
+                }
+            });
+        }
+    }
+}
