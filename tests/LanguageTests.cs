@@ -31,6 +31,10 @@ namespace Tests
                     Assert.Equal(2, raised);
                     // A key with no resource comes back as itself.
                     Assert.Equal("No_Such_Key", "No_Such_Key".Translated());
+
+                    LanguageManager.LoadLanguageResource("Language.Languages");
+                    Assert.Equal(3, raised);
+                    Assert.Equal("星期一", LanguageManager.WeekNames[1]);
                 }
                 finally
                 {

@@ -93,6 +93,37 @@ namespace Tests
         }
 
         [Fact]
+        public void MessageHelper_drops_normal_messages_when_the_queue_is_full_but_not_high_ones()
+        {
+            Ui.Run(() =>
+            {
+                Ui.TempCurrentDirectory();
+                int maxQueueSize = MessageHelper.Config.MaxQueueSize;
+                MessageHelper.Config.MaxQueueSize = 0;
+                try
+                {
+                    using (var form = new Form())
+                    {
+                        form.Show();
+                        var added = new System.Collections.Generic.List<Alert>();
+                        form.ControlAdded += (s, e) => added.Add((Alert)e.Control);
+                        MessageHelper.ShowInfo(form, "dropped");
+                        MessageHelper.ShowWarning(form, "urgent", MessagePriority.High);
+                        Assert.True(Ui.Pump(() => added.Count == 1));
+                        // Long enough for a second pop-up after the throttle interval, had it been queued.
+                        Ui.Pump(() => false, 700);
+                        Assert.Equal("urgent", added.Single().Text);
+                        Assert.Equal(TType.Warn, added.Single().Icon);
+                    }
+                }
+                finally
+                {
+                    MessageHelper.Config.MaxQueueSize = maxQueueSize;
+                }
+            });
+        }
+
+        [Fact]
         public void MessageHelper_CleanupLogs_removes_expired_day_folders_only()
         {
             string dir = Ui.TempCurrentDirectory();
