@@ -73,5 +73,29 @@ namespace Tests
                 }
             });
         }
+
+        [Fact]
+        public void ExportToExcelAsync_cancel_on_the_progress_window_reports_the_cancellation()
+        {
+            Ui.Run(() =>
+            {
+                string dir = Ui.TempCurrentDirectory();
+                var many = Enumerable.Range(0, 300000).Select(i => new DeviceRecord { Name = "Device-" + i, Value = i }).ToList();
+                using (var form = new Form())
+                {
+                    form.Show();
+                    Ui.AnswerNextDialog("Save", dialog =>
+                        Ui.All(dialog).OfType<ComboBox>().First(c => c.Text == "many").Text = Path.Combine(dir, "many"));
+                    Task<bool> export = form.ExportToExcelAsync(many, "many");
+                    Ui.AnswerNextDialog("取消");
+                    var notice = Ui.AnswerNextDialog("OK");
+                    // Had the export finished first, its question is answered too, and the test fails below.
+                    Ui.AnswerNextDialog("No");
+                    Assert.True(Ui.Pump(() => export.IsCompleted, 30000));
+                    Assert.False(export.Result);
+                    Assert.Contains("导出已取消", notice);
+                }
+            });
+        }
     }
 }

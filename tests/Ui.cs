@@ -23,6 +23,7 @@ namespace Tests
     internal static class Ui
     {
         private static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+        private static readonly List<Timer> answers = new List<Timer>();
 
         static Ui()
         {
@@ -43,7 +44,13 @@ namespace Tests
                 {
                     try { action(); }
                     catch (Exception e) { error = e; }
-                    finally { done.Set(); }
+                    finally
+                    {
+                        // Answers no dialog showed up for end with the test.
+                        answers.ForEach(t => t.Dispose());
+                        answers.Clear();
+                        done.Set();
+                    }
                 });
                 done.Wait();
             }
@@ -64,16 +71,17 @@ namespace Tests
         }
 
         /// <summary>
-        /// Waits for the next modal dialog (message box, file dialog) and clicks its button with the
+        /// Waits for the next dialog (message box, file dialog, a window with an owner) and clicks its button with the
         /// given text, as a user would; the list gets the dialog's caption and texts when it is shown.
         /// </summary>
         public static List<string> AnswerNextDialog(string button, Action<Form> fill = null)
         {
             var seen = new List<string>();
             var timer = new Timer { Interval = 100 };
+            answers.Add(timer);
             timer.Tick += (s, e) =>
             {
-                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal || f.Owner != null).ToList())
                 {
                     Button target = All(form).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == button);
                     if (target == null) continue;

@@ -380,7 +380,7 @@ namespace Controls
                     this.Controls.Cast<Control>().Any(c => (c as AntdUI.Button)?.Tag is ButtonInfo info && info.Item == i))
                     .OrderBy(i => items.IndexOf(i)).ToArray();
 
-                // The lists above are taken before the controls are cleared, which they are read from.
+                // Taken as arrays: both queries read this.Controls, which is cleared next.
                 // 清空控件
                 this.Controls.Clear();
 
