@@ -80,6 +80,8 @@ namespace Tests
         {
             using (var monitor = new SystemMonitor())
             {
+                // A monitor is read at intervals; the reading covers the time since the last one.
+                System.Threading.Thread.Sleep(1000);
                 float cpu = monitor.GetCpuUsage();
                 Assert.InRange(cpu, 0, 100);
                 Assert.True(monitor.GetCpuUsageByProcess() > 0);

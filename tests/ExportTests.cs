@@ -20,6 +20,16 @@ namespace Tests
             new DeviceRecord { Name = "Fan-2", Time = new DateTime(2024, 3, 5, 9, 15, 0), Value = 3.25, Enabled = false }
         };
 
+        /// <summary>
+        /// Saves through the file dialog as a user does who types the full path: the dialog opens in
+        /// the folder it last used, which Mono remembers across runs.
+        /// </summary>
+        private static List<string> SaveAs(string path)
+        {
+            return Ui.AnswerNextDialog("Save", dialog =>
+                Ui.All(dialog).OfType<ComboBox>().First(c => c.Text == Path.GetFileName(path)).Text = path);
+        }
+
         [Fact]
         public void ExportToExcelAsync_writes_an_xlsx_that_MiniExcel_reads_back()
         {
@@ -30,9 +40,7 @@ namespace Tests
                 using (var form = new Form())
                 {
                     form.Show();
-                    // The user types the full path into the file name box and saves.
-                    var saveDialog = Ui.AnswerNextDialog("Save", dialog =>
-                        Ui.All(dialog).OfType<ComboBox>().First(c => c.Text == "records").Text = Path.Combine(dir, "records"));
+                    var saveDialog = SaveAs(Path.Combine(dir, "records"));
                     Task<bool> export = form.ExportToExcelAsync(Records, "records");
                     Assert.Contains("Export history data", saveDialog);
                     var question = Ui.AnswerNextDialog("No");
@@ -54,7 +62,7 @@ namespace Tests
         {
             Ui.Run(() =>
             {
-                Ui.TempCurrentDirectory();
+                string dir = Ui.TempCurrentDirectory();
                 using (var form = new Form())
                 {
                     form.Show();
@@ -63,7 +71,7 @@ namespace Tests
                     Assert.True(cancelled.IsCompleted);
                     Assert.False(cancelled.Result);
 
-                    Ui.AnswerNextDialog("Save");
+                    SaveAs(Path.Combine(dir, "bad"));
                     Task<bool> failed = form.ExportToExcelAsync(42, "bad");
                     var error = Ui.AnswerNextDialog("OK");
                     Assert.True(Ui.Pump(() => failed.IsCompleted, 20000));
@@ -84,8 +92,7 @@ namespace Tests
                 using (var form = new Form())
                 {
                     form.Show();
-                    Ui.AnswerNextDialog("Save", dialog =>
-                        Ui.All(dialog).OfType<ComboBox>().First(c => c.Text == "many").Text = Path.Combine(dir, "many"));
+                    SaveAs(Path.Combine(dir, "many"));
                     Task<bool> export = form.ExportToExcelAsync(many, "many");
                     Ui.AnswerNextDialog("取消");
                     var notice = Ui.AnswerNextDialog("OK");

@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.IO;
 using Language;
 using Xunit;
 
@@ -50,7 +51,11 @@ namespace Tests
             try
             {
                 // A new application domain on the same .config stands for the program's next start.
-                AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
+                var setup = new AppDomainSetup
+                {
+                    ApplicationBase = Path.GetDirectoryName(typeof(LanguageManager).Assembly.Location),
+                    ConfigurationFile = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).FilePath
+                };
                 AppDomain next = AppDomain.CreateDomain("next-start", null, setup);
                 try
                 {

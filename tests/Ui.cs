@@ -33,6 +33,12 @@ namespace Tests
             }) { IsBackground = true };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
+
+            // The test host unloads this domain at the end, which waits for MessageHelper's log
+            // writer; it loops until its queue is completed, which a program's exit never needs.
+            AppDomain.CurrentDomain.DomainUnload += (s, e) =>
+                ((BlockingCollection<string>)typeof(CoreTool.LogHelper.MessageHelper)
+                    .GetField("logQueue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).CompleteAdding();
         }
 
         public static void Run(Action action)
