@@ -24,6 +24,8 @@ namespace Tests
                 Assert.Equal("时间,类型,标题,内容", lines[0]);
                 Assert.Equal(3, lines.Length);
                 Assert.Contains(",错误,类：", lines[1]);
+                // The title names the method that called LogError.
+                Assert.Contains("方法：<LogTool_Loger_appends_lines", lines[1]);
                 Assert.EndsWith(",Pump:boom\\CR\\LFnext", lines[1]);
                 Assert.EndsWith(",MES,", lines[2].Substring(0, lines[2].IndexOf("类：")));
 

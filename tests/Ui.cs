@@ -24,9 +24,13 @@ namespace Tests
     {
         private static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
         private static readonly List<Timer> answers = new List<Timer>();
+        private static readonly string TempRoot = Path.Combine(Path.GetTempPath(), "parts-tests");
 
         static Ui()
         {
+            // The folders of the previous run go; this run's stay for a look until the next.
+            if (Directory.Exists(TempRoot)) Directory.Delete(TempRoot, true);
+
             var thread = new Thread(() =>
             {
                 foreach (Action action in work.GetConsumingEnumerable()) action();
@@ -119,7 +123,7 @@ namespace Tests
         /// <summary>A fresh empty folder made the current directory, where the parts write their relative paths.</summary>
         public static string TempCurrentDirectory()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "parts-tests-" + Guid.NewGuid().ToString("N"));
+            string dir = Path.Combine(TempRoot, Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             Environment.CurrentDirectory = dir;
             return dir;
