@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -16,6 +17,17 @@ namespace Tests
             var bitmap = new Bitmap(control.Width, control.Height);
             control.DrawToBitmap(bitmap, new Rectangle(Point.Empty, control.Size));
             return bitmap;
+        }
+
+        /// <summary>What the screen shows at a point of the control, native painting included.</summary>
+        private static int ScreenPixel(Control control, int x, int y)
+        {
+            using (var bitmap = new Bitmap(1, 1))
+            {
+                using (Graphics g = Graphics.FromImage(bitmap))
+                    g.CopyFromScreen(control.PointToScreen(new Point(x, y)), Point.Empty, new Size(1, 1));
+                return bitmap.GetPixel(0, 0).ToArgb();
+            }
         }
 
         private static void OnForm(Action<Form> test, params Control[] controls)
@@ -36,12 +48,22 @@ namespace Tests
             public override string ToString() => "device " + Code;
         }
 
+        /// <summary>Hands the combo box a window message, as Windows does.</summary>
+        private class MessagedComboBox : CustomComboBox
+        {
+            public void Receive(int msg, IntPtr wParam)
+            {
+                var m = System.Windows.Forms.Message.Create(Handle, msg, wParam, IntPtr.Zero);
+                WndProc(ref m);
+            }
+        }
+
         [Fact]
         public void CustomComboBox_draws_its_arrow_and_GetSelectedValue_honours_ValueMember()
         {
             Ui.Run(() =>
             {
-                var combo = new CustomComboBox { Size = new Size(120, 24), WatermarkText = "pick" };
+                var combo = new MessagedComboBox { Size = new Size(120, 24), WatermarkText = "pick" };
                 OnForm(form =>
                 {
                     Assert.Null(combo.GetSelectedValue());
@@ -56,6 +78,18 @@ namespace Tests
                     Assert.Equal(7, combo.GetSelectedValue());
                     combo.ValueMember = "Missing";
                     Assert.Null(combo.GetSelectedValue());
+
+                    // The drop-down list asks for its colours with WM_CTLCOLORLISTBOX and its device context.
+                    using (var list = new Bitmap(50, 50))
+                    {
+                        using (Graphics g = Graphics.FromImage(list))
+                        {
+                            IntPtr hdc = g.GetHdc();
+                            combo.Receive(0x0134, hdc);
+                            g.ReleaseHdc(hdc);
+                        }
+                        Assert.Equal(Color.White.ToArgb(), list.GetPixel(5, 5).ToArgb());
+                    }
                 }, combo);
             });
         }
@@ -124,10 +158,19 @@ namespace Tests
         {
             Ui.Run(() =>
             {
-                var box = new CustomRichTextBox { Size = new Size(300, 100) };
+                var box = new CustomRichTextBox { Size = new Size(300, 100), LightBackColor = Color.Beige };
                 OnForm(form =>
                 {
+                    // Colours set before the handle exists are applied when it is created.
+                    Assert.Equal(Color.Beige, box.BackColor);
+                    Assert.True(Ui.Pump(() => ScreenPixel(box, 0, 0) == Color.FromArgb(217, 217, 217).ToArgb()));
+
                     box.AppendText("pump on\n");
+                    // Typing in the middle keeps the caret after the typed text.
+                    box.Select(3, 0);
+                    box.SelectedText = "X";
+                    Assert.Equal(4, box.SelectionStart);
+
                     Assert.True(box.UpdateThemeAsync(true).IsCompleted);
                     Assert.Equal(Color.Black, box.BackColor);
                     box.Select(0, 4);
@@ -137,6 +180,8 @@ namespace Tests
                     box.Select(box.TextLength - 1, 1);
                     Assert.Equal(Color.White, box.SelectionColor);
 
+                    box.DarkBackColor = Color.FromArgb(30, 30, 30);
+                    Assert.True(TypeDescriptor.GetProperties(box)["DarkBackColor"].ShouldSerializeValue(box));
                     box.DarkForeColor = Color.Yellow;
                     Assert.True(Ui.Pump(() => { box.Select(0, 4); return box.SelectionColor == Color.Yellow; }));
                     Assert.Equal(Color.Yellow, box.ForeColor);
@@ -194,6 +239,7 @@ namespace Tests
                     ButtonOf(sidebar, "B").PerformClick();
                     Assert.Equal(new[] { "B" }, selected);
                     Assert.Equal(TTypeMini.Primary, ButtonOf(sidebar, "B").Type);
+                    Assert.Equal(TTypeMini.Default, ButtonOf(sidebar, "A").Type);
                     Assert.Equal(Color.FromArgb(0, 122, 204), ButtonOf(sidebar, "B").BackColor);
 
                     sidebar.UpdateVisibility(i => i.Tag != "A");

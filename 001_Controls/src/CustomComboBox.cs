@@ -225,14 +225,14 @@ namespace Controls
 
         protected override void WndProc(ref Message m)
         {
-            // 处理反射的通知消息，设置下拉列表的背景色
-            if (m.Msg == 0x204E)
+            // 处理下拉列表的 WM_CTLCOLORLISTBOX 消息，设置下拉列表的背景色
+            if (m.Msg == 0x0134)
             {
                 IntPtr hdc = m.WParam;
                 IntPtr hwnd = m.LParam;
 
-                // WParam is used as a device context. The drop-down area is filled with the theme
-                // back color before base.WndProc handles the message.
+                // WParam is the drop-down list's device context. The drop-down area is filled with
+                // the theme back color before base.WndProc handles the message.
                 using (Graphics g = Graphics.FromHdc(hdc))
                 using (SolidBrush backBrush = new SolidBrush(Config.IsDark ? darkBackColor : lightBackColor))
                 {

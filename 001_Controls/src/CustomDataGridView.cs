@@ -168,16 +168,17 @@ namespace Controls
                     e.CellBounds.Width - 4, e.CellBounds.Height - 4);
 
                 using (SolidBrush textBrush = new SolidBrush(e.CellStyle.ForeColor))
+                using (StringFormat format = new StringFormat
+                {
+                    Alignment = StringAlignment.Center,
+                    LineAlignment = StringAlignment.Center
+                })
                 {
                     e.Graphics.DrawString(e.Value?.ToString(),
                         this.ColumnHeadersDefaultCellStyle.Font,
                         textBrush,
                         textRect,
-                        new StringFormat
-                        {
-                            Alignment = StringAlignment.Center,
-                            LineAlignment = StringAlignment.Center
-                        });
+                        format);
                 }
 
                 e.Handled = true;
@@ -211,13 +212,14 @@ namespace Controls
                 }
 
                 using (SolidBrush textBrush = new SolidBrush(textColor))
+                using (StringFormat format = new StringFormat
+                {
+                    Alignment = StringAlignment.Center,
+                    LineAlignment = StringAlignment.Center
+                })
                 {
                     e.Graphics.DrawString(rowNumber, RowHeadersDefaultCellStyle.Font, textBrush, textRect,
-                        new StringFormat
-                        {
-                            Alignment = StringAlignment.Center,
-                            LineAlignment = StringAlignment.Center
-                        });
+                        format);
                 }
 
                 e.Handled = true;
@@ -251,6 +253,11 @@ namespace Controls
                     // 使用Graphics直接绘制按钮
                     using (SolidBrush backgroundBrush = new SolidBrush(e.CellStyle.BackColor))
                     using (SolidBrush textBrush = new SolidBrush(e.CellStyle.ForeColor))
+                    using (StringFormat format = new StringFormat
+                    {
+                        Alignment = StringAlignment.Center,
+                        LineAlignment = StringAlignment.Center
+                    })
                     {
                         // 绘制背景
                         e.Graphics.FillRectangle(backgroundBrush, buttonRect);
@@ -258,11 +265,7 @@ namespace Controls
                         // 绘制按钮文本
                         string cellText = e.Value?.ToString() ?? string.Empty;
                         e.Graphics.DrawString(cellText, this.Font, textBrush, buttonRect,
-                            new StringFormat
-                            {
-                                Alignment = StringAlignment.Center,
-                                LineAlignment = StringAlignment.Center
-                            });
+                            format);
                     }
 
                     e.Handled = true;

@@ -93,16 +93,16 @@ namespace Controls
                 Width - 1 - (int)_borderWidth,
                 Height - textHeight / 2 - 1 - (int)_borderWidth); // 调整高度确保底部对齐
 
-            // 绘制全局边框（保持控件的默认边框）
-            using (Pen outerBorderPen = new Pen(BorderColor, BorderWidth))
-            {
-                e.Graphics.DrawRectangle(outerBorderPen, 0, 0, Width - BorderWidth, Height - BorderWidth);
-            }
-
             // 填充背景
             using (SolidBrush backBrush = new SolidBrush(BackColor))
             {
                 g.FillRectangle(backBrush, ClientRectangle);
+            }
+
+            // 绘制全局边框（保持控件的默认边框）
+            using (Pen outerBorderPen = new Pen(BorderColor, BorderWidth))
+            {
+                e.Graphics.DrawRectangle(outerBorderPen, 0, 0, Width - BorderWidth, Height - BorderWidth);
             }
 
             // 绘制边框（以文本中间为基准线）
@@ -124,6 +124,11 @@ namespace Controls
 
             // 绘制文本
             using (SolidBrush textColorBrush = new SolidBrush(ForeColor))
+            using (StringFormat format = new StringFormat
+            {
+                Alignment = StringAlignment.Center,
+                LineAlignment = StringAlignment.Center
+            })
             {
                 // 为文本添加左右内边距
                 Rectangle paddedTextRect = new Rectangle(
@@ -133,11 +138,7 @@ namespace Controls
 
                 g.DrawString(Text, Font, textColorBrush,
                     paddedTextRect,
-                    new StringFormat
-                    {
-                        Alignment = StringAlignment.Center,
-                        LineAlignment = StringAlignment.Center
-                    });
+                    format);
             }
         }
         private GraphicsPath GetRoundedRectanglePath(Rectangle rect, float radius)

@@ -32,6 +32,8 @@ namespace Controls
         /// </summary>
         private bool isUpdatingTheme = false;
         private bool isInitialized = false;
+        // 上次文本变化后的长度，用于计算新输入文本的长度
+        private int lastTextLength = 0;
 
         private IContainer components = null;
 
@@ -62,8 +64,9 @@ namespace Controls
         {
             try
             {
-                // isDarkTheme starts false, so a light global theme hits the "same theme" early
-                // return and no recolouring happens here.
+                // The flag is set to the other theme first, so UpdateThemeAsync does not hit its
+                // "same theme" early return and the configured colours are applied.
+                isDarkTheme = !AntdUI.Config.IsDark;
                 await UpdateThemeAsync(AntdUI.Config.IsDark);
             }
             catch (Exception ex)
@@ -129,6 +132,8 @@ namespace Controls
 
             // 暂停布局
             this.SuspendLayout();
+            // Select moves the caret, so the user's selection is put back afterwards.
+            int selectionStart = SelectionStart, selectionLength = SelectionLength;
             try
             {
                 // 计算可见区域
@@ -143,13 +148,13 @@ namespace Controls
                 for (int start = 0; start < TextLength; start += BatchSize)
                 {
                     // 跳过已更新的可见区域
-                    if (start >= firstVisibleChar && start < lastVisibleChar)
+                    int length = Math.Min(BatchSize, TextLength - start);
+                    if (start >= firstVisibleChar && start + length <= lastVisibleChar)
                         continue;
 
-                    // Only the batch start is checked against the visible range. With BatchSize
-                    // 5000 and a visible range of 100 to 900, the batch at 0 is still recoloured
-                    // in full. DoEvents runs on batches starting at multiples of 50000.
-                    int length = Math.Min(BatchSize, TextLength - start);
+                    // Only a batch lying wholly inside the visible range is skipped. With BatchSize
+                    // 5000 and a visible range of 0 to 900, the batch at 0 is still recoloured in
+                    // full. DoEvents runs on batches starting at multiples of 50000.
                     UpdateTextColors(start, length);
 
                     // 允许界面响应
@@ -159,6 +164,7 @@ namespace Controls
             }
             finally
             {
+                Select(selectionStart, selectionLength);
                 this.ResumeLayout();
             }
 
@@ -192,19 +198,34 @@ namespace Controls
             }
         }
 
+        protected override void WndProc(ref Message m)
+        {
+            base.WndProc(ref m);
+
+            // The native control paints itself and never calls OnPaint, so OnPaint runs after each
+            // WM_PAINT to draw the border over it.
+            if (m.Msg == 0x000F)
+            {
+                using (Graphics g = CreateGraphics())
+                    OnPaint(new PaintEventArgs(g, ClientRectangle));
+            }
+        }
+
         protected override void OnTextChanged(EventArgs e)
         {
             base.OnTextChanged(e);
 
-            // Only the last character is recoloured. For a text length of 10, index 9 with length
-            // 1 gets the theme colours.
+            // The new text ends at the caret, or at the end of the text when setting Text left the
+            // caret at 0, and is as long as the text has grown, at least 1 character. Typing "x"
+            // at index 3 recolours index 3 with length 1.
             if (!isUpdatingTheme && this.TextLength > 0 && this.IsHandleCreated)
             {
-                // 获取最后一个字符的位置
-                int lastCharIndex = this.TextLength - 1;
+                // 获取新文本的结束位置
+                int caret = this.SelectionStart > 0 ? this.SelectionStart : this.TextLength;
 
                 // 确保索引有效
-                int length = 1;
+                int length = Math.Max(this.TextLength - lastTextLength, 1);
+                int lastCharIndex = caret - length;
                 if (lastCharIndex < 0)
                     lastCharIndex = 0;
 
@@ -214,19 +235,20 @@ namespace Controls
                 // 更新新添加文本的颜色
                 UpdateTextColors(lastCharIndex, length);
 
-                // 确保插入点在文本末尾
+                // 插入点回到新文本之后
                 this.SelectionLength = 0;
-                // The caret is moved back to the end, because UpdateTextColors left the last
-                // character selected.
-                this.SelectionStart = this.TextLength;
+                // The caret is moved back after the new text, because UpdateTextColors left it
+                // selected.
+                this.SelectionStart = caret;
             }
+            lastTextLength = this.TextLength;
         }
 
         #region 主题属性
 
         [Browsable(true)]
         [Category("Appearance")]
-        [DefaultValue(typeof(Color), "30, 30, 30")] // 使用RGB字符串格式
+        [DefaultValue(typeof(Color), "Black")]
         public Color DarkBackColor
         {
             get => darkBackColor;

@@ -122,8 +122,8 @@ namespace Controls
 
                 // 绘制文本 - 使用当前设置的字体
                 using (var textBrush = new SolidBrush(ForeColor))
+                using (var format = new StringFormat())
                 {
-                    StringFormat format = new StringFormat();
                     format.Alignment = StringAlignment.Center;
                     format.LineAlignment = StringAlignment.Center;
 

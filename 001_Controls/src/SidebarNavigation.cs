@@ -120,7 +120,9 @@ namespace Controls
                     }
                 }
 
-                // Clear removes the controls from the sidebar without disposing them.
+                // Clear removes the controls from the sidebar without disposing them; they are
+                // disposed once the new buttons are in place.
+                var oldControls = this.Controls.Cast<Control>().ToArray();
                 this.Controls.Clear();
 
                 // 获取排序后的项目
@@ -158,6 +160,9 @@ namespace Controls
                         }
                     }
                 }
+
+                foreach (Control control in oldControls)
+                    control.Dispose();
             }
             finally
             {
@@ -238,7 +243,7 @@ namespace Controls
                 Margin = new Padding(0),
                 Padding = new Padding(0),
                 RespondRealAreas = true,
-                Type = AntdUI.TTypeMini.Primary,
+                Type = AntdUI.TTypeMini.Default,
                 Ghost = false
             };
 
@@ -382,6 +387,7 @@ namespace Controls
 
                 // Taken as arrays: both queries read this.Controls, which is cleared next.
                 // 清空控件
+                var oldControls = this.Controls.Cast<Control>().ToArray();
                 this.Controls.Clear();
 
                 // 按照新的顺序重新添加控件
@@ -395,6 +401,9 @@ namespace Controls
                 {
                     CreateOrRestoreButton(item);
                 }
+
+                foreach (Control control in oldControls)
+                    control.Dispose();
             }
             finally
             {
@@ -494,7 +503,7 @@ namespace Controls
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing && (components != null))
+            if (disposing)
             {
                 toolTip.Dispose();
                 if (components != null)

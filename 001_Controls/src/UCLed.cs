@@ -260,8 +260,8 @@ namespace Controls
             }
 
             using (Brush textBrush = new SolidBrush(_textColor))
+            using (StringFormat sf = new StringFormat())
             {
-                StringFormat sf = new StringFormat();
                 sf.Alignment = StringAlignment.Center;
                 sf.LineAlignment = StringAlignment.Center;
                 g.DrawString(_statusText, this.Font, textBrush, ClientRectangle, sf);
