@@ -33,13 +33,15 @@ namespace Tests
                     // A key with no resource comes back as itself.
                     Assert.Equal("No_Such_Key", "No_Such_Key".Translated());
 
-                    LanguageManager.LoadLanguageResource("Language.Languages");
+                    // A resource name with a culture suffix, as LoadLanguageResource's documentation has it.
+                    LanguageManager.LoadLanguageResource("Language.Languages.en");
                     Assert.Equal(3, raised);
-                    Assert.Equal("星期一", LanguageManager.WeekNames[1]);
+                    Assert.Equal("Monday", LanguageManager.WeekNames[1]);
                 }
                 finally
                 {
                     LanguageManager.LanguageChanged -= handler;
+                    LanguageManager.ChangeLanguage("zh");
                 }
             });
         }
@@ -61,6 +63,21 @@ namespace Tests
                 {
                     next.DoCallBack(ReportLanguage);
                     Assert.Equal("en|Sunday", next.GetData("language"));
+                }
+                finally
+                {
+                    AppDomain.Unload(next);
+                }
+
+                // A saved language that is no culture: the next start keeps its own culture.
+                Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+                config.AppSettings.Settings["PreferredLanguage"].Value = "no-such-culture";
+                config.Save(ConfigurationSaveMode.Modified);
+                next = AppDomain.CreateDomain("bad-start", null, setup);
+                try
+                {
+                    next.DoCallBack(ReportLanguage);
+                    Assert.StartsWith("zh|", (string)next.GetData("language"));
                 }
                 finally
                 {

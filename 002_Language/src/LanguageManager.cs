@@ -39,9 +39,9 @@ namespace Language
         public static void ChangeLanguage(string languageCode)
         {
             // A code such as "zh" or "en-US" is accepted; an unknown culture name makes the
-            // CultureInfo constructor throw before anything is saved or raised.
-            LanguageCode = languageCode;
+            // CultureInfo constructor throw before anything is set, saved or raised.
             currentCulture = new CultureInfo(languageCode);
+            LanguageCode = languageCode;
             // Only the calling thread's UI culture changes; other threads keep theirs, while
             // GetString always uses currentCulture.
             Thread.CurrentThread.CurrentUICulture = currentCulture;
@@ -113,7 +113,16 @@ namespace Language
         /// <param name="resourcePath">资源文件路径，例如 "Language.Languages.zh-CN"</param>
         public static void LoadLanguageResource(string resourcePath)
         {
-            // Swaps the resource source without changing the culture or the saved preference.
+            // A culture suffix such as ".zh-CN" names a satellite of the base name, not a base
+            // name: it is taken off and becomes the culture of the lookups. The saved preference
+            // stays.
+            CultureInfo culture = Array.Find(CultureInfo.GetCultures(CultureTypes.AllCultures),
+                c => c.Name.Length > 0 && resourcePath.EndsWith("." + c.Name, StringComparison.OrdinalIgnoreCase));
+            if (culture != null)
+            {
+                currentCulture = culture;
+                resourcePath = resourcePath.Substring(0, resourcePath.Length - culture.Name.Length - 1);
+            }
             rm = new ResourceManager(resourcePath, typeof(LanguageManager).Assembly);
             translationCache.Clear();
             LanguageChanged?.Invoke(null, EventArgs.Empty);
@@ -166,6 +175,11 @@ namespace Language
             }
             catch (ConfigurationErrorsException ex)
             {
+                Console.WriteLine("Error reading app settings: " + ex.Message);
+            }
+            catch (CultureNotFoundException ex)
+            {
+                // A saved language that is no culture leaves the start-up culture in force.
                 Console.WriteLine("Error reading app settings: " + ex.Message);
             }
         }

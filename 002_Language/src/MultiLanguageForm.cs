@@ -257,7 +257,7 @@ namespace Language
 
                     if (!string.IsNullOrEmpty(localizedText) && localizedText != resourceKey)
                     {
-                        dataGridView.RowHeadersDefaultCellStyle.Format = localizedText;
+                        dataGridView.TopLeftHeaderCell.Value = localizedText;
                     }
                 }
             }

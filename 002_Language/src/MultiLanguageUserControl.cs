@@ -130,9 +130,8 @@ namespace Language
 
                     if (!string.IsNullOrEmpty(localizedText) && localizedText != resourceKey)
                     {
-                        // The localized text is written into the row header style's Format, not
-                        // into any header cell text.
-                        dataGridView.RowHeadersDefaultCellStyle.Format = localizedText;
+                        // The row header column's title is the top-left header cell.
+                        dataGridView.TopLeftHeaderCell.Value = localizedText;
                     }
                 }
             }
@@ -314,16 +313,12 @@ namespace Language
             string tabsName,
             string pageName)
         {
-            for (int i = 0; i < combo.Items.Count; i++)
+            // One watermark per combo box, whether or not it has items yet.
+            string key = $"{formName}_{tabsName}_{combo.Name}_WatermarkText";
+            string localized = LanguageManager.GetString(key);
+            if (localized != key)
             {
-                // The key does not depend on the item index, so each pass sets the same watermark;
-                // with no items nothing is set.
-                string key = $"{formName}_{tabsName}_{combo.Name}_WatermarkText";
-                string localized = LanguageManager.GetString(key);
-                if (localized != key)
-                {
-                    combo.WatermarkText = localized;
-                }
+                combo.WatermarkText = localized;
             }
         }
 
