@@ -16,6 +16,8 @@ namespace Tests
             public DateTime When { get; set; }
             public double Rate { get; set; }
             public string Name { get; set; } = "unset";
+            [TableColumn(Visible = false)]
+            public int Secret { get; set; }
         }
 
         [Fact]
@@ -57,6 +59,7 @@ namespace Tests
             var when = (ExtendedColumn)columns.Find(c => c.Key == "When");
             var name = (ExtendedColumn)columns.Find(c => c.Key == "Name");
             Assert.Equal("yyyy-MM-dd HH:mm:ss", when.Format);
+            Assert.Null(columns.Find(c => c.Key == "Secret"));
             name.FormatFunc = v => "<" + v + ">";
 
             var rows = ExtendedTableBuilder.ConvertToTableData(new List<Record>
@@ -69,6 +72,7 @@ namespace Tests
             Assert.Equal(2.5.ToString("F2"), rows[0]["Rate"]);
             Assert.Equal("3", rows[0]["Id"]);
             Assert.Equal(DBNull.Value, rows[0]["Name"]);
+            Assert.False(rows[0].ContainsKey("Secret"));
             Assert.Equal("<x>", rows[1]["Name"]);
         }
     }

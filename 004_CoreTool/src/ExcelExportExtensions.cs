@@ -56,6 +56,16 @@ namespace CoreTool
                 // 设置取消按钮事件
                 progressForm.CancelButton.Click += (s, e) => cts.Cancel();
 
+                // 订阅进度更新
+                // Subscribed before the first report, which Progress<T> drops when no handler is
+                // attached yet.
+                progress.ProgressChanged += (s, e) => {
+                    // The handler captures the variable, not the form. Reports posted back late
+                    // can arrive after it has been set to null, so the null check keeps them from
+                    // touching a disposed form.
+                    progressForm?.UpdateProgress(e.Percentage, e.Message);
+                };
+
                 ((IProgress<ExportProgress>)progress).Report(new ExportProgress 
                 { 
                     Percentage = 0, 
@@ -64,14 +74,6 @@ namespace CoreTool
                 // Passing the owner keeps the progress window in front of the calling control's
                 // form.
                 progressForm.Show(control);
-
-                // 订阅进度更新
-                progress.ProgressChanged += (s, e) => {
-                    // The handler captures the variable, not the form. Reports posted back late
-                    // can arrive after it has been set to null, so the null check keeps them from
-                    // touching a disposed form.
-                    progressForm?.UpdateProgress(e.Percentage, e.Message);
-                };
 
                 // 异步导出操作（避免阻塞UI）
                 await Task.Run(async () =>
@@ -111,18 +113,24 @@ namespace CoreTool
 
                 if (openFileResult == DialogResult.Yes)
                 {
-                    // 在后台线程中打开文件，避免阻塞UI
-                    await Task.Run(() =>
+                    try
                     {
-                        // An exception from this call reaches the general catch below. The user
-                        // then sees an error and gets false, even though the file was already
-                        // saved.
-                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
+                        // 在后台线程中打开文件，避免阻塞UI
+                        await Task.Run(() =>
                         {
-                            FileName = saveFileDialog.FileName,
-                            UseShellExecute = true // 让系统选择默认程序打开
+                            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
+                            {
+                                FileName = saveFileDialog.FileName,
+                                UseShellExecute = true // 让系统选择默认程序打开
+                            });
                         });
-                    });
+                    }
+                    catch (Exception ex)
+                    {
+                        // The file is already saved, so a failure to open it is reported as such
+                        // and the export still counts as done.
+                        MessageBox.Show(control, ex.Message, Language.StringExtensions.Translated("提示"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    }
                 }
                 return true;
             }

@@ -85,6 +85,10 @@ namespace CoreTool
                     {
                         // 无法访问的进程跳过
                     }
+                    finally
+                    {
+                        process.Dispose();
+                    }
                 }
 
                 return totalProcessTime;  // 返回毫秒级的CPU时间

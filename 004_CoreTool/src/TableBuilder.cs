@@ -86,8 +86,8 @@ namespace CoreTool
         public static ColumnCollection CreateColumnsFromType<T>() where T : class
         {
             var columns = new ColumnCollection();
-            // Every public property gets a column, whether or not it has the attribute. A property
-            // without the attribute uses its name as the title.
+            // Every public property gets a column unless its attribute hides it. A property without
+            // the attribute uses its name as the title.
             var properties = typeof(T).GetProperties();
 
             foreach (var prop in properties)
@@ -99,6 +99,8 @@ namespace CoreTool
                     columns.Add(CreateDefaultColumn(prop));
                     continue;
                 }
+
+                if (!attr.Visible) continue;  // 如果设置为不可见，跳过这一列
 
                 columns.Add(CreateColumnByAttribute(prop, attr));
             }
@@ -125,7 +127,7 @@ namespace CoreTool
                     break;
                 case "decimal":
                 case "double":
-                case "float":
+                case "single":
                     // Two decimals, so 2.5 shows as "2.50".
                     column.Format = "F2";
                     break;

@@ -60,7 +60,7 @@ static int is_pair(const char *s, const char *e, const char **ks, const char **k
     return 1;
 }
 
-int64_t GetPrivateProfileString(const char *section, const char *key, const char *def,
+int32_t GetPrivateProfileString(const char *section, const char *key, const char *def,
                                 char *ret, int32_t size, const char *path)
 {
     size_t len = 0;
@@ -83,10 +83,10 @@ int64_t GetPrivateProfileString(const char *section, const char *key, const char
         }
         line = end + 1;
     }
-    int64_t copied = 0;
+    int32_t copied = 0;
     if (ret && size > 0)
     {
-        copied = vlen < (size_t)size ? (int64_t)vlen : size - 1;
+        copied = vlen < (size_t)size ? (int32_t)vlen : size - 1;
         memcpy(ret, val, copied);
         ret[copied] = '\0';
     }
@@ -94,7 +94,7 @@ int64_t GetPrivateProfileString(const char *section, const char *key, const char
     return copied;
 }
 
-int64_t WritePrivateProfileString(const char *section, const char *key, const char *val, const char *path)
+int32_t WritePrivateProfileString(const char *section, const char *key, const char *val, const char *path)
 {
     if (!section || !key || !path) return 0;
     if (!val) val = "";

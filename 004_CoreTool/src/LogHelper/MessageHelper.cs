@@ -35,6 +35,8 @@ namespace CoreTool.LogHelper
         // 日志写入相关
         private static readonly BlockingCollection<string> logQueue = new BlockingCollection<string>();
         private static readonly Task logProcessorTask;
+        // 日志清理定时器，保存引用以免被回收
+        private static System.Threading.Timer logCleanupTimer;
 
         static MessageHelper()
         {
@@ -80,7 +82,15 @@ namespace CoreTool.LogHelper
             {
                 while (messageQueue.TryDequeue(out MessageItem item))
                 {
-                    await DisplayMessage(item);
+                    try
+                    {
+                        await DisplayMessage(item);
+                    }
+                    catch (Exception ex)
+                    {
+                        // A form that is closed or has no handle yet loses only its own message.
+                        Console.WriteLine($"显示消息时出错: {ex.Message}");
+                    }
                     // Spaces the pop-ups out by ThrottleInterval, 500 ms by default, so a burst of
                     // 5 messages takes about 2.5 s to appear.
                     await Task.Delay(Config.ThrottleInterval);
@@ -90,6 +100,11 @@ namespace CoreTool.LogHelper
             {
                 processingSemaphore.Release();
             }
+
+            // A message queued after the loop found the queue empty, but before the release, had
+            // its own drain turned away; a new drain picks it up.
+            if (!messageQueue.IsEmpty)
+                await ProcessMessageQueue();
         }
 
         private static Task DisplayMessage(MessageItem item)
@@ -194,9 +209,9 @@ namespace CoreTool.LogHelper
                     // directory is left alone.
                     if (DateTime.TryParseExact(dateDir.Name, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime dirDate))
                     {
-                        // The folder's date is its midnight. If that is before the cutoff, the
-                        // whole day goes, files and all.
-                        if (dirDate < cutoffDate)
+                        // The folder's date is its midnight. If the whole day ends before the
+                        // cutoff, the day goes, files and all.
+                        if (dirDate.AddDays(1) <= cutoffDate)
                         {
                             dateDir.Delete(true);
                         }
@@ -231,7 +246,7 @@ namespace CoreTool.LogHelper
 
         public static void StartLogCleanupTimer(int intervalHours = 24)
         {
-            var timer = new System.Threading.Timer(_ =>
+            logCleanupTimer = new System.Threading.Timer(_ =>
             {
                 CleanupLogs();
             }, null, TimeSpan.Zero, TimeSpan.FromHours(intervalHours));
