@@ -1,237 +1,204 @@
+using AntdUI;
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.Design;
+using System.ComponentModel;
 using System.Data;
+using System.Diagnostics;
 using System.Reflection;
-using System.Windows.Forms;
-using AntdUI;
 
 namespace CoreTool
 {
-    // 扩展Column类
-    public class ExtendedColumn : AntdUI.Column
-    {
-        /// <summary>
-        /// 列显示的格式
-        /// </summary>
-        public string Format { get; set; }
-
-        /// <summary>
-        /// 列显示的显示方法
-        /// </summary>
-        public Func<object, string> FormatFunc { get; set; }
-
-        /// <summary>
-        /// The key must equal a property name; ConvertToTableData finds values by that name.
-        /// </summary>
-        public ExtendedColumn(string key, string title) : base(key, title) { }
-
-        /// <summary>
-        /// 根据给定的格式化规则，将值转换为字符串。
-        /// 支持自定义格式化函数、预设的日期、货币和数值格式化规则。
-        /// </summary>
-        /// <param name="value">待格式化的数值，可为任意类型。</param>
-        /// <returns>返回格式化后的字符串；如果值为null，则返回空字符串。</returns>
-        public string FormatValue(object value)
-        {
-            // 如果值为null，直接返回空字符串
-            if (value == null) return string.Empty;
-
-            // 如果定义了自定义格式化函数，优先使用自定义函数进行格式化
-            if (FormatFunc != null)
-            {
-                // A custom function takes priority over Format, and its result is returned
-                // unchanged.
-                return FormatFunc(value);
-            }
-
-            // 如果定义了格式化字符串，则根据值的类型应用相应的格式化规则
-            else if (!string.IsNullOrEmpty(Format))
-            {
-                // Format applies only to DateTime, decimal, double, float and int. Other types
-                // ignore it. An invalid format string throws FormatException. For example, 3.14159
-                // with "F2" gives "3.14" in the current culture.
-                return value switch
-                {
-                    // 日期时间类型，使用定义的日期格式化规则
-                    DateTime dt => dt.ToString(Format),
-                    // 货币类型，使用货币格式化规则
-                    decimal dec => dec.ToString(Format),
-                    // 浮点数类型，使用浮点数格式化规则
-                    double dbl => dbl.ToString(Format),
-                    // 单精度浮点数类型，使用浮点数格式化规则
-                    float flt => flt.ToString(Format),
-                    // 整数类型，使用整数格式化规则
-                    int num => num.ToString(Format),
-                    // 其他类型，调用ToString()方法
-                    _ => value.ToString()
-                };
-            }
-
-            // 默认情况下，没有指定格式化规则时，调用ToString()方法
-            else return value.ToString();
-        }
-    }
-
     /// <summary>
-    /// 通用表格构建器
+    /// Builds the grid columns and row dictionaries from a record type by reflection. Both use the
+    /// property name as the column key, so columns and rows match up.
     /// </summary>
-    public class ExtendedTableBuilder
+    public class TableBuilder
     {
-        /// <summary>
-        /// 从模型T的结构信息的属性及其属性列表上的自定义属性, 来创建T相关模型与表格列集合对象
-        /// </summary>
-        /// <typeparam name="T">实体数据类型</typeparam>
-        /// <returns>构建的表格列集合</returns>
         public static ColumnCollection CreateColumnsFromType<T>() where T : class
         {
-            var columns = new ColumnCollection();
-            // Every public property gets a column unless its attribute hides it. A property without
-            // the attribute uses its name as the title.
+            ColumnCollection columns = new ColumnCollection();
             var properties = typeof(T).GetProperties();
 
             foreach (var prop in properties)
             {
+                // Properties without the attribute are still shown. Their header is the
+                // Description text if there is one, otherwise the property name.
                 var attr = prop.GetCustomAttribute<TableColumnAttribute>();
+
+                // 如果没有 TableColumnAttribute 属性
                 if (attr == null)
                 {
-                    // 如果没有特性标记，提供默认配置
-                    columns.Add(CreateDefaultColumn(prop));
+                    // 尝试获取其他显示描述
+                    var descriptionAttr = prop.GetCustomAttribute<DescriptionAttribute>();
+                    string displayName = descriptionAttr?.Description ?? prop.Name;
+
+                    // 添加基础列
+                    columns.Add(new Column(prop.Name, displayName));
                     continue;
                 }
 
+                // 处理带有 TableColumnAttribute 属性的列
                 if (!attr.Visible) continue;  // 如果设置为不可见，跳过这一列
 
-                columns.Add(CreateColumnByAttribute(prop, attr));
+                // IsCheck is tested first, so it wins when IsSwitch is also set. A check column
+                // gets no header text.
+                if (attr.IsCheck)
+                {
+                    // 复选框列
+                    columns.Add(new ColumnCheck(prop.Name)
+                    {
+                        Fixed = attr.Fixed,
+                        Width = attr.Width,
+                    });
+                }
+                else if (attr.IsSwitch)
+                {
+                    // 开关列
+                    columns.Add(new ColumnSwitch(prop.Name, attr.DisplayName ?? prop.Name)
+                    {
+                        Fixed = attr.Fixed,
+                        Width = attr.Width,
+                        ColAlign = attr.Align
+                    });
+                }
+                else
+                {
+                    // 普通列
+                    columns.Add(new Column(prop.Name, attr.DisplayName ?? prop.Name)
+                    {
+                        Fixed = attr.Fixed,
+                        Width = attr.Width,
+                        LineBreak = attr.LineBreak,
+                        ColAlign = attr.Align
+                    });
+                }
             }
 
             return columns;
         }
-
         /// <summary>
-        /// 从属性的数据类型，来创建默认的表格列
+        /// Columns are matched to properties by name. Properties with no matching column, and
+        /// DBNull cells, keep whatever the parameterless constructor set.
         /// </summary>
-        /// <param name="prop">当前属性对象</param>
-        /// <returns>创建的表格列</returns>
-        private static AntdUI.Column CreateDefaultColumn(PropertyInfo prop)
+        public static List<T> ConvertDataTableToList<T>(DataTable dt) where T : class, new()
         {
-            var column = new ExtendedColumn(prop.Name, prop.Name);
+            List<T> list = new List<T>();
 
-            // 根据类型设置默认显示格式
-            switch (prop.PropertyType.Name.ToLower())
+            // A null or empty table returns an empty list, never null.
+            if (dt == null || dt.Rows.Count == 0)
+                return list;
+
+            // 获取类型的所有属性
+            var properties = typeof(T).GetProperties();
+
+            foreach (DataRow row in dt.Rows)
             {
-                // Matches the lower-cased runtime type name. Nullable properties are named
-                // "Nullable`1", so they get no default format.
-                case "datetime":
-                    column.Format = "yyyy-MM-dd HH:mm:ss";
-                    break;
-                case "decimal":
-                case "double":
-                case "single":
-                    // Two decimals, so 2.5 shows as "2.50".
-                    column.Format = "F2";
-                    break;
-            }
+                T item = new T();
 
-            return column;
-        }
-
-        /// <summary>
-        /// 从属性的自定义特性配置信息，来创建表格列
-        /// </summary>
-        /// <param name="prop">属性对象</param>
-        /// <param name="attr">TableColumnAttribute特性对象</param>
-        /// <returns>创建的表格列</returns>
-        private static AntdUI.Column CreateColumnByAttribute(PropertyInfo prop, TableColumnAttribute attr)
-        {
-            // 根据不同类型创建相应的列
-            if (attr.IsCheck)
-            {
-                // IsCheck is tested first, so it wins over IsSwitch. Check columns get no title or
-                // alignment from the attribute.
-                return new ColumnCheck(prop.Name)
+                foreach (var prop in properties)
                 {
-                    Fixed = attr.Fixed,
-                    Width = attr.Width
-                };
+                    try
+                    {
+                        // 检查DataTable是否有对应的列
+                        if (dt.Columns.Contains(prop.Name))
+                        {
+                            object value = row[prop.Name];
+
+                            // 处理DBNull值
+                            if (value != DBNull.Value)
+                            {
+                                // 转换为属性类型
+                                Type targetType = Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType;
+                                // ChangeType cannot target Nullable<T> directly, so the underlying
+                                // type is used: an int column fills an int? property through int.
+                                object convertedValue = Convert.ChangeType(value, targetType);
+                                prop.SetValue(item, convertedValue);
+                            }
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        // A failed conversion only skips this property. The row is still added
+                        // with that property left at its default.
+                        Debug.WriteLine($"转换字段 {prop.Name} 时出错: {ex.Message}");
+                    }
+                }
+
+                list.Add(item);
             }
 
-            if (attr.IsSwitch)
-            {
-                // ?? falls back only when DisplayName is null. An empty DisplayName gives an empty
-                // title.
-                return new ColumnSwitch(prop.Name, attr.DisplayName ?? prop.Name)
-                {
-                    Fixed = attr.Fixed,
-                    Width = attr.Width,
-                    ColAlign = attr.Align
-                };
-            }
-
-            // 创建扩展列，支持格式化显示
-            var column = new ExtendedColumn(prop.Name, attr.DisplayName ?? prop.Name)
-            {
-                Fixed = attr.Fixed,
-                Width = attr.Width,
-                LineBreak = attr.LineBreak,
-                ColAlign = attr.Align,
-                Format = attr.Format
-            };
-
-
-            return column;
+            return list;
         }
-
         /// <summary>
-        /// 把实体模型集合数据转化为列表数据集合，用于给当前tableControl控件加载和显示数据
+        /// Each record becomes a dictionary keyed by property name. Properties hidden by the
+        /// attribute are left out here too, so the rows match the columns from
+        /// CreateColumnsFromType.
         /// </summary>
-        /// <typeparam name="T">实体类型</typeparam>
-        /// <param name="data">实体数据集合</param>
-        /// <param name="columns">显示表格的列集合</param>
-        /// <returns>表格数据集合</returns>
-        public static List<Dictionary<string, object>> ConvertToTableData<T>(List<T> data, ColumnCollection columns) where T : class
+        public static List<Dictionary<string, object>> ConvertToTableData<T>(List<T> data) where T : class
         {
-            // Null data gives an empty list. Null columns would throw.
-            if (data == null) return new List<Dictionary<string, object>>();
+            List<Dictionary<string, object>> result = new List<Dictionary<string, object>>();
 
-            var result = new List<Dictionary<string, object>>();
+            if (data == null) return result;
+
+            var type = typeof(T);
+            var properties = type.GetProperties();
 
             foreach (var item in data)
             {
                 var row = new Dictionary<string, object>();
-
-                foreach (var column in columns)
+                foreach (var prop in properties)
                 {
-                    // A column whose key matches no property is left out of the row dictionary
-                    // entirely.
-                    var prop = typeof(T).GetProperty(column.Key);
-                    if (prop == null) continue;
+                    try
+                    {
+                        var attr = prop.GetCustomAttribute<TableColumnAttribute>();
+                        if (attr != null && !attr.Visible) continue;
 
-                    var value = prop.GetValue(item);
-                    if (value == null)
-                    {
-                        // Null values become DBNull and are never formatted.
-                        row[column.Key] = DBNull.Value;
-                        continue;
+                        var value = prop.GetValue(item);
+                        if (value != null)
+                        {
+                            // 如果有格式化要求
+                            if (attr?.Format != null)
+                            {
+                                value = FormatValue(value, attr.Format);
+                            }
+                            row[prop.Name] = value;
+                        }
+                        else
+                        {
+                            // A null value is stored as DBNull, so every visible property still
+                            // has a key in the row.
+                            row[prop.Name] = DBNull.Value; // 明确处理null值
+                        }
                     }
-
-                    if (column is ExtendedColumn extendedColumn)
+                    catch (Exception ex)
                     {
-                        // Formatted columns hold strings. Other columns, such as check and switch,
-                        // keep the raw value.
-                        row[column.Key] = extendedColumn.FormatValue(value);
-                    }
-                    else
-                    {
-                        row[column.Key] = value;
+                        // 记录错误并设置默认值
+                        System.Diagnostics.Debug.WriteLine($"转换属性 {prop.Name} 时出错: {ex.Message}");
+                        // A getter or format failure yields DBNull for that cell only. The rest of
+                        // the row is still built.
+                        row[prop.Name] = DBNull.Value;
                     }
                 }
-
                 result.Add(row);
             }
-
             return result;
         }
-    }
+        /// <summary>
+        /// Only DateTime, decimal, double and float are formatted. They become strings in the
+        /// current culture, and any other type passes through unchanged.
+        /// </summary>
+        private static object FormatValue(object value, string format)
+        {
+            if (string.IsNullOrEmpty(format)) return value;
 
+            return value switch
+            {
+                DateTime dt => dt.ToString(format),
+                decimal dec => dec.ToString(format),
+                double dou => dou.ToString(format),
+                float fl => fl.ToString(format),
+                _ => value
+            };
+        }
+    }
 }
