@@ -14,11 +14,11 @@ namespace CoreTool
         /// One lock for every file, so appends from different threads never interleave, even into
         /// different files.
         /// </summary>
-        static ReaderWriterLockSlim sucessLogWriteLockSlim = new ReaderWriterLockSlim();
+        static ReaderWriterLockSlim writeLock = new ReaderWriterLockSlim();
         public static bool WriteTxt(string fullName, string content)
         {
-            FileStream successFileSteam = null;
-            StreamWriter sucessStreamWriter = null;
+            FileStream fileStream = null;
+            StreamWriter streamWriter = null;
             try
             {
                 // The folder is the text before the last backslash. A name with no backslash makes
@@ -30,35 +30,35 @@ namespace CoreTool
                 }
                 // The folder is created before the lock is taken. Only the open, write and close
                 // happen under the lock.
-                sucessLogWriteLockSlim.EnterWriteLock();
+                writeLock.EnterWriteLock();
                 if (!File.Exists(fullName))
                 {
-                    successFileSteam = new FileStream(fullName, FileMode.Create, System.IO.FileAccess.Write);
-                    sucessStreamWriter = new StreamWriter(successFileSteam, Encoding.UTF8);
+                    fileStream = new FileStream(fullName, FileMode.Create, System.IO.FileAccess.Write);
+                    streamWriter = new StreamWriter(fileStream, Encoding.UTF8);
                 }
                 else
                 {
-                    successFileSteam = new FileStream(fullName, FileMode.Append, System.IO.FileAccess.Write);
-                    sucessStreamWriter = new StreamWriter(successFileSteam, Encoding.UTF8);
+                    fileStream = new FileStream(fullName, FileMode.Append, System.IO.FileAccess.Write);
+                    streamWriter = new StreamWriter(fileStream, Encoding.UTF8);
                 }
-                sucessStreamWriter.WriteLine(content);
-                sucessStreamWriter.Close();
-                successFileSteam.Close();
+                streamWriter.WriteLine(content);
+                streamWriter.Close();
+                fileStream.Close();
                 return true;
             }
             catch (Exception)
             {
-                if (sucessStreamWriter != null)
-                    sucessStreamWriter.Close();
-                if (successFileSteam != null)
-                    successFileSteam.Close();
+                if (streamWriter != null)
+                    streamWriter.Close();
+                if (fileStream != null)
+                    fileStream.Close();
             }
             finally
             {
                 // The lock is released only if it was taken. A failure before EnterWriteLock must
                 // not call ExitWriteLock.
-                if (sucessLogWriteLockSlim.IsWriteLockHeld)
-                    sucessLogWriteLockSlim.ExitWriteLock();
+                if (writeLock.IsWriteLockHeld)
+                    writeLock.ExitWriteLock();
             }
             return false;
         }
