@@ -51,19 +51,19 @@ namespace CoreTool.LogHelper
                 }
 
                 //获取当前时间
-                string tm_time = DateTime.Now.ToString("yy-MM-dd");
-                string tm_Detail = DateTime.Now.ToString();
+                string filename = DateTime.Now.ToString("yy-MM-dd");
+                string time = DateTime.Now.ToString();
 
                 // Line breaks become the literal text \LF and \CR, so every entry stays on one
                 // line of the file.
                 msg = msg.Replace("\n", "\\LF").Replace("\r", "\\CR");
 
-                StackTrace ss = new StackTrace();
+                StackTrace stackTrace = new StackTrace();
                 // Frame 0 is this method and frame 1 is LogError, LogInfo, LogWarn or LogMes.
                 // Frame 2 is the method that called them, and its class and name go into the
                 // title.
-                StackFrame sf = ss.GetFrame(2);
-                MethodBase mb = sf.GetMethod();
+                StackFrame frame = stackTrace.GetFrame(2);
+                MethodBase mb = frame.GetMethod();
 
                 string classname = mb.ReflectedType.Name;
                 string methodname = mb.Name;
@@ -73,22 +73,22 @@ namespace CoreTool.LogHelper
                 try
                 {
                     //将消息格式化并写入文件
-                    if (!File.Exists(Path.Combine(dirPath, tm_time + ".log")))
+                    if (!File.Exists(Path.Combine(dirPath, filename + ".log")))
                     {
                         // FileShare.Read lets the log be opened for reading while an entry is
                         // being written.
-                        using (StreamWriter sw = new StreamWriter(new FileStream(Path.Combine(dirPath, tm_time + ".log"), FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read)))
+                        using (StreamWriter sw = new StreamWriter(new FileStream(Path.Combine(dirPath, filename + ".log"), FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read)))
                         {
                             sw.WriteLine("时间,类型,标题,内容");
-                            sw.WriteLine(tm_Detail + "," + type + "," + title + "," + msg);
+                            sw.WriteLine(time + "," + type + "," + title + "," + msg);
                             sw.Flush();
                         }
                     }
                     else
                     {
-                        using (StreamWriter sw = new StreamWriter(new FileStream(Path.Combine(dirPath, tm_time + ".log"), FileMode.Append, FileAccess.Write, FileShare.Read)))
+                        using (StreamWriter sw = new StreamWriter(new FileStream(Path.Combine(dirPath, filename + ".log"), FileMode.Append, FileAccess.Write, FileShare.Read)))
                         {
-                            sw.WriteLine(tm_Detail + "," + type + "," + title + "," + msg);
+                            sw.WriteLine(time + "," + type + "," + title + "," + msg);
                             sw.Flush();
                         }
                     }
