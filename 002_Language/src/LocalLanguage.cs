@@ -116,32 +116,32 @@ namespace Language
         /// Returns the stored text, or the key itself when the language code or key is absent; a
         /// null key or language throws ArgumentNullException from ContainsKey instead.
         /// </summary>
-        public static string GetText(string key,string _currentLanguage)
+        public static string GetText(string key,string languageCode)
         {
             // The language code must match a table key exactly and case-sensitively, so "EN" or
             // "zh-CN" falls back to the key.
-            if (_languageData.ContainsKey(_currentLanguage) &&
-                _languageData[_currentLanguage].ContainsKey(key))
+            if (_languageData.ContainsKey(languageCode) &&
+                _languageData[languageCode].ContainsKey(key))
             {
-                return _languageData[_currentLanguage][key];
+                return _languageData[languageCode][key];
             }
             else
                 return key;
 
         }
         /// <summary>
-        /// The parameter named _currentLanguage shadows the static field, so lookups use the
-        /// caller's code and the field is never read here. Example: GetText("MessageTips8", "en",
-        /// "bad file") yields "Error loading language settings: bad file".
+        /// Lookups use the caller's languageCode; the static default is never read here. Example:
+        /// GetText("MessageTips8", "en", "bad file") yields "Error loading language settings: bad
+        /// file".
         /// </summary>
-        public static string GetText(string key, string _currentLanguage, params object[] args)
+        public static string GetText(string key, string languageCode, params object[] args)
         {
             try
             {
-                if (_languageData.ContainsKey(_currentLanguage) &&
-                    _languageData[_currentLanguage].ContainsKey(key))
+                if (_languageData.ContainsKey(languageCode) &&
+                    _languageData[languageCode].ContainsKey(key))
                 {
-                    string template = _languageData[_currentLanguage][key];
+                    string template = _languageData[languageCode][key];
                     // Null or empty args return the raw template, so placeholders like {0} stay
                     // visible rather than causing a format error.
                     if (args != null && args.Length > 0)
