@@ -1,6 +1,5 @@
 using AntdUI;
 using System;
-using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using CyleRa.ControlLib;
@@ -72,7 +71,7 @@ namespace Language
             UpdateProperty(control, "Text", currentFormName, controlName, "_Text");
 
             // 特殊控件处理
-            if (control is NaviButton2 naviButton)
+            if (control is NaviButton2)
             {
                 // 获取对应的资源键
                 UpdateControlText(control, currentFormName);
@@ -139,7 +138,7 @@ namespace Language
             }
 
             // 本地化自定义控件
-            if (control is UCElectricityMeterV customControl)
+            if (control is UCElectricityMeterV)
             {
                 LocalizeCustomControl(control, currentFormName);
             }
@@ -315,7 +314,7 @@ namespace Language
             if (item?.Name == null) return;
 
             // 构建资源键
-            string baseKey = BuildResourceKey(formName, item.Name.ToString(), "Text");
+            string baseKey = BuildResourceKey(formName, item.Name, "Text");
 
             // 获取本地化文本
             string localizedText = LanguageManager.GetString(baseKey);
@@ -389,8 +388,7 @@ namespace Language
 
         private void UpdateSidebarNavigationItems(SidebarNavigation sidebarNavigation, string formName)
         {
-            var sb = sidebarNavigation;
-            foreach (var item in sb.GetItems())
+            foreach (var item in sidebarNavigation.GetItems())
             {
                 // 生成资源键
                 var resourceKey = $"{formName}_SidebarItem_{item.Tag}_Text";
@@ -403,13 +401,6 @@ namespace Language
 
                     // 同步更新按钮显示
                     sidebarNavigation.UpdateButtonText(item.Tag, localizedText);
-
-                    // 获取对应按钮
-                    var button = sidebarNavigation.Controls.OfType<AntdUI.Button>()
-                        .FirstOrDefault(b => b.Tag == (object)item);
-                    if (button != null)
-                    {
-                    }
                 }
             }
             // 强制重绘
