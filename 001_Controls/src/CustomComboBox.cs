@@ -102,8 +102,6 @@ namespace Controls
                 Graphics g = e.Graphics;
                 g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
 
-                // 背景
-                Rectangle bounds = new Rectangle(0, 0, this.Width - 1, this.Height - 1);
                 Color borderColor = Config.IsDark ? darkBorderColor : lightBorderColor;
                 Color arrowColor = Config.IsDark ? darkArrowColor : lightArrowColor;
 
@@ -132,8 +130,7 @@ namespace Controls
                 if (this.SelectedItem != null)
                 {
                     string displayText = GetCustomItemText(this.SelectedItem);
-                    using (SolidBrush textBrush = new SolidBrush(this.ForeColor))
-                        TextRenderer.DrawText(g, displayText, this.Font, textArea, this.ForeColor, flags);
+                    TextRenderer.DrawText(g, displayText, this.Font, textArea, this.ForeColor, flags);
                 }
                 else if (!string.IsNullOrEmpty(this.watermarkText))
                 {
@@ -229,7 +226,6 @@ namespace Controls
             if (m.Msg == 0x0134)
             {
                 IntPtr hdc = m.WParam;
-                IntPtr hwnd = m.LParam;
 
                 // WParam is the drop-down list's device context. The drop-down area is filled with
                 // the theme back color before base.WndProc handles the message.

@@ -233,12 +233,12 @@ namespace Controls
                 DataGridViewColumn column = this.Columns[e.ColumnIndex];
 
                 // 简单处理ComboBox类型列
-                if (column is DataGridViewComboBoxColumn comboBoxColumn)
+                if (column is DataGridViewComboBoxColumn)
                 {
                     // 不做特殊处理，让默认机制工作
                     base.OnCellPainting(e);
                 }
-                else if (column is DataGridViewButtonColumn buttonColumn)
+                else if (column is DataGridViewButtonColumn)
                 {
                     // 对Button类型的列进行特殊处理
                     e.PaintBackground(e.CellBounds, true);
