@@ -14,7 +14,7 @@ namespace CoreTool
         /// <summary>
         /// 配置文件访问路径
         /// </summary>
-        static readonly string ConfigPath = FileHelper.GetAbsolutePath($"Config/Configs.json");
+        static readonly string ConfigPath = FileHelper.GetAbsolutePath("Config/Configs.json");
 
         /// <summary>
         /// 系统其它参数

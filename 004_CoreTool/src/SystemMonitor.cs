@@ -78,8 +78,7 @@ namespace CoreTool
                 {
                     try
                     {
-                        double ProcessHighPrecisionTime = process.TotalProcessorTime.TotalMilliseconds;
-                        totalProcessTime += (float)ProcessHighPrecisionTime;
+                        totalProcessTime += (float)process.TotalProcessorTime.TotalMilliseconds;
                     }
                     catch (System.Exception)
                     {
