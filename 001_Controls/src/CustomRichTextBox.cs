@@ -19,7 +19,7 @@ namespace Controls
         /// </summary>
         private const int BatchSize = 5000;
 
-        // 添加主题相关的属性
+        // 主题相关的属性
         private Color darkBackColor = Color.Black;
         private Color lightBackColor = Color.White;
         private Color darkForeColor = Color.White;

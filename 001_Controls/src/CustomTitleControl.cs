@@ -12,10 +12,10 @@ namespace Controls
     /// </summary>
     public class CustomTitleControl : Control
     {
-        // 添加边框颜色属性
+        // 边框颜色
         private Color _borderColor = Color.FromArgb(0, 122, 204);
 
-        // 添加主题色配置
+        // 主题色配置
         private readonly Color darkBackColor = Color.FromArgb(40, 40, 40);
         private readonly Color lightBackColor = Color.White;
         private readonly Color darkForeColor = Color.White;

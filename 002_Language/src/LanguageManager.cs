@@ -184,7 +184,7 @@ namespace Language
             }
         }
 
-        // 添加获取当前语言的方法
+        // 获取当前语言
         public static string GetCurrentLanguage()
         {
             // Returns the culture name, e.g. "zh" or "en-US", not LanguageCode.

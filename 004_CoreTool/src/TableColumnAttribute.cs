@@ -118,7 +118,7 @@ namespace CoreTool
         }
 
         /// <summary>
-        /// 新构造函数，支持资源键名
+        /// 构造函数，支持资源键名
         /// </summary>
         public TableColumnAttribute(string resourceKey, string defaultDisplayName)
         {
@@ -136,7 +136,7 @@ namespace CoreTool
         }
 
         /// <summary>
-        /// 新构造函数，支持资源键名和宽度
+        /// 构造函数，支持资源键名和宽度
         /// </summary>
         public TableColumnAttribute(string resourceKey, string defaultDisplayName, string width)
             : this(resourceKey, defaultDisplayName)
@@ -145,7 +145,7 @@ namespace CoreTool
         }
 
         /// <summary>
-        /// 新构造函数，支持资源键名、宽度和对齐方式
+        /// 构造函数，支持资源键名、宽度和对齐方式
         /// </summary>
         public TableColumnAttribute(string resourceKey, string defaultDisplayName, string width, ColumnAlign align)
             : this(resourceKey, defaultDisplayName, width)
