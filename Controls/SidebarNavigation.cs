@@ -210,9 +210,14 @@ namespace Controls
                 var info = new ButtonInfo { Item = item, Button = button };
                 button.Tag = info;
 
-                // Unlike CreateNavigationButton, this path does not restore the selection; callers
-                // handle that themselves.
+                // As in CreateNavigationButton, the selection is restored by item Tag, because the
+                // cached look may be older than the selection.
                 this.Controls.Add(button);
+
+                if (selectedButton != null && (selectedButton.Tag as ButtonInfo)?.Item.Tag == item.Tag)
+                {
+                    SetSelectedButton(button);
+                }
             }
             else
             {
@@ -484,7 +489,10 @@ namespace Controls
                 // restored later.
                 items.Clear();
                 buttonCache.Clear();
+                var oldControls = this.Controls.Cast<Control>().ToArray();
                 this.Controls.Clear();
+                foreach (Control control in oldControls)
+                    control.Dispose();
                 selectedButton = null;
             }
             finally

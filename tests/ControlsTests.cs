@@ -258,9 +258,16 @@ namespace Tests
                     Assert.Equal(Color.FromArgb(33, 33, 33), sidebar.BackColor);
                     Assert.Equal(Color.White, ButtonOf(sidebar, "S").ForeColor);
 
+                    // An item added after UpdateVisibility keeps the selection on its button.
+                    sidebar.AddItem(new SidebarNavigationItem { Tag = "C", Text = "Gamma" });
+                    Assert.Equal(TTypeMini.Primary, ButtonOf(sidebar, "B").Type);
+                    Assert.Equal(TTypeMini.Default, ButtonOf(sidebar, "C").Type);
+
+                    var removed = ButtonOf(sidebar, "B");
                     sidebar.ClearItems();
                     Assert.Empty(sidebar.GetItems());
                     Assert.Empty(sidebar.Controls);
+                    Assert.True(removed.IsDisposed);
                 }, sidebar);
             });
         }
