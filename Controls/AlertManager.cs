@@ -42,8 +42,8 @@ namespace Controls
         {
             if (messageQueue.Count > 0)
             {
-                var (Content, Type) = messageQueue.Dequeue();
-                UpdateAlertUI(Content, Type);
+                var (content, type) = messageQueue.Dequeue();
+                UpdateAlertUI(content, type);
             }
             else
             {

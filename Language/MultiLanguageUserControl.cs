@@ -59,50 +59,50 @@ namespace Language
         {
             // Keys use this control's Name, so every instance of a panel with the same Name shares
             // the same texts.
-            string UserControlName = this.Name;
+            string userControlName = this.Name;
             string controlName = control.Name;
 
             // 更新通用属性
-            UpdateProperty(control, "Text", UserControlName, controlName, "_Text");
+            UpdateProperty(control, "Text", userControlName, controlName, "_Text");
 
             // 特殊控件处理
             if (control is AntdUI.Button button)
             {
-                UpdateProperty(button, "Text", UserControlName, controlName, "_Text");
+                UpdateProperty(button, "Text", userControlName, controlName, "_Text");
             }
             else if (control is AntdUI.Label label)
             {
-                UpdateProperty(label, "Text", UserControlName, controlName, "_Text");
+                UpdateProperty(label, "Text", userControlName, controlName, "_Text");
             }
             else if (control is Input input)
             {
-                UpdateProperty(input, "PlaceholderText", UserControlName, controlName, "_Placeholder");
+                UpdateProperty(input, "PlaceholderText", userControlName, controlName, "_Placeholder");
             }
             else if (control is Tabs tabs)
             {
                 // Tab contents use a different key form that includes the Tabs name:
                 // Panel_Tabs_Control_Suffix.
-                UpdateTabsLanguage(tabs, UserControlName);
+                UpdateTabsLanguage(tabs, userControlName);
             }
             else if (control is Table table)
             {
-                UpdateTableColumns(table, UserControlName, controlName);
+                UpdateTableColumns(table, userControlName, controlName);
             }
             else if (control is SidebarNavigation sidebarNavigation)
             {
-                UpdateProperty(sidebarNavigation, "Text", UserControlName, controlName, "_Text");
+                UpdateProperty(sidebarNavigation, "Text", userControlName, controlName, "_Text");
             }
             else if (control is CustomComboBox customComboBox)
             {
-                UpdateProperty(customComboBox, "WatermarkText", UserControlName, controlName, "_WatermarkText");
+                UpdateProperty(customComboBox, "WatermarkText", userControlName, controlName, "_WatermarkText");
             }
             else if(control is CustomGroupBox customGroupBox)
             {
-                UpdateProperty(customGroupBox, "Text", UserControlName, controlName, "_Text");
+                UpdateProperty(customGroupBox, "Text", userControlName, controlName, "_Text");
             }
             else if (control is CustomDataGridView dataGridView)
             {
-                UpdateDataGridViewColumns(dataGridView, UserControlName, controlName);
+                UpdateDataGridViewColumns(dataGridView, userControlName, controlName);
             }
         }
 
@@ -221,7 +221,7 @@ namespace Language
                         UpdateDataGridViewLanguage(grid, formName, tabsName, pageName);
                         break;
                     case Input input:
-                        UpdateInPutLanguage(input, formName, tabsName, pageName);
+                        UpdateInputLanguage(input, formName, tabsName, pageName);
                         break;
                     case CustomComboBox combo:
                         UpdateComboBoxLanguage(combo, formName, tabsName, pageName);
@@ -258,7 +258,7 @@ namespace Language
             }
         }
 
-        private static void UpdateInPutLanguage(
+        private static void UpdateInputLanguage(
             Input input,
             string formName,
             string tabsName,
