@@ -82,7 +82,7 @@ namespace Controls
         {
             // Returns without work if there is no handle, an update is already running, or the
             // requested theme equals the current flag.
-            if (!this.IsHandleCreated || isUpdatingTheme == true || isDarkTheme == isDark)
+            if (!this.IsHandleCreated || isUpdatingTheme || isDarkTheme == isDark)
                 return;
 
             // The flag is cleared in finally, so a failed update does not block later ones.

@@ -169,7 +169,7 @@ namespace CoreTool
             }
 
             // 创建扩展列，支持格式化显示
-            var column = new ExtendedColumn(prop.Name, attr.DisplayName ?? prop.Name)
+            return new ExtendedColumn(prop.Name, attr.DisplayName ?? prop.Name)
             {
                 Fixed = attr.Fixed,
                 Width = attr.Width,
@@ -177,9 +177,6 @@ namespace CoreTool
                 ColAlign = attr.Align,
                 Format = attr.Format
             };
-
-
-            return column;
         }
 
         /// <summary>

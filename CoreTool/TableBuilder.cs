@@ -140,8 +140,7 @@ namespace CoreTool
 
             if (data == null) return result;
 
-            var type = typeof(T);
-            var properties = type.GetProperties();
+            var properties = typeof(T).GetProperties();
 
             foreach (var item in data)
             {
