@@ -101,14 +101,6 @@ namespace Controls
             this.SuspendLayout();
             try
             {
-                // 获取当前选中的Tag
-                string selectedTag = null;
-                // The selection is remembered by Tag, because every button is replaced below.
-                if (selectedButton?.Tag is ButtonInfo selectedInfo)
-                {
-                    selectedTag = selectedInfo.Item.Tag;
-                }
-
                 // 将现有按钮保存到缓存中
                 foreach (Control control in this.Controls)
                 {
@@ -132,6 +124,7 @@ namespace Controls
                     .OrderBy(i => items.IndexOf(i));
 
                 // 先倒序添加顶部按钮
+                // Each new button takes the selection over from the old one with the same item Tag.
                 foreach (var item in topItems.Reverse())
                 {
                     // WinForms docks the most recently added control first, so adding Top items in
@@ -144,21 +137,6 @@ namespace Controls
                 {
                     // In the same way, the last Bottom item added ends up lowest.
                     CreateOrRestoreButton(item);
-                }
-
-                // 恢复选中状态
-                if (selectedTag != null)
-                {
-                    foreach (Control control in this.Controls)
-                    {
-                        if (control is AntdUI.Button btn &&
-                            btn.Tag is ButtonInfo info &&
-                            info.Item.Tag == selectedTag)
-                        {
-                            SetSelectedButton(btn);
-                            break;
-                        }
-                    }
                 }
 
                 foreach (Control control in oldControls)
